@@ -11,7 +11,7 @@ using Random = UnityEngine.Random;
 
 public enum GameState
 {
-    MainMenu, SelectLevel, Playing, Lose, Pause, Finish, HowTo, RateUs
+    MainMenu, SelectLevel, Playing, Lose, Pause, Finish, HowTo, RateUs, HintNewBlock
 }
 
 /// <summary>
