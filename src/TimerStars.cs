@@ -73,7 +73,7 @@ public class TimerStars : MonoBehaviour {
     /// </summary>
     public void AddTime(float addingTime)
     {
-        int maxProcent = 0;
+        int maxProcent = -1;
         if(slider.value > percentByStar[2])
         {
             star3.color = colorStarActive;
