@@ -21,6 +21,8 @@ public class Host
     {
         Engine.Reset();
         PlayerPrefs.path = prefsFile;
+        Application.companyName = "DefaultCompany";
+        Application.identifier = "com.DefaultCompany.Pairs";
         if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
         scene = new Scene(levelsDirectory);
         Engine.Tick(frameTime);
