@@ -72,7 +72,7 @@ public class MusicManager : SingletonPrefab<MusicManager>
     private IEnumerator FadeAudio(float time, Fade fadeType)
     {
         // The In target comes from GetVolumeMusic, so fading in while music is off ends at 0.
-        float start = fadeType == Fade.In ? 0f : GetVolumeMusic();
+        float start = fadeType == Fade.In ? 0f : currentAudoSourceMusic.volume;
         float end = fadeType == Fade.In ? GetVolumeMusic() : 0f;
         float i = 0.0f;
         // Progress per second; time = 1 finishes the fade in about one second.
