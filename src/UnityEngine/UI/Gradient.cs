@@ -55,8 +55,8 @@ namespace UnityEngine.UI
 			{
 				UIVertex uiVertex = vertexList[i];
 				// 0 at the bottom edge gives bottomColor, 1 at the top gives topColor; a flat mesh
-				// has height 0 and divides by zero.
-				uiVertex.color = (Color)uiVertex.color * Color.Lerp(bottomColor, topColor, (uiVertex.position.y - bottomY) / uiElementHeight);
+				// has height 0 and takes bottomColor.
+				uiVertex.color = (Color)uiVertex.color * Color.Lerp(bottomColor, topColor, uiElementHeight > 0 ? (uiVertex.position.y - bottomY) / uiElementHeight : 0);
 				vertexList[i] = uiVertex;
 			}
 		}
