@@ -86,7 +86,7 @@ public class Level : ScriptableObject {
 
     public override string ToString()
     {
-        return "" + sizeX + " " + sizeY + " " + levelDef;
+        return "" + sizeX + " " + sizeY + " " + string.Join(" ", levelDef ?? new string[0]);
     }
 }
 #pragma warning restore 414
