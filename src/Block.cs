@@ -65,7 +65,7 @@ public class Block: MonoBehaviour
     {
         this.typeBlock = newBlockType;
         // Indexed by the enum's integer value, so spritesSimpleBlock must follow TypeBlock order.
-        face.sprite = Singleton<GameplayManager>.Instance.spritesSimpleBlock[(int)newBlockType];
+        face.sprite = GameplayManager.Instance.spritesSimpleBlock[(int)newBlockType];
     }
 
     public bool IsSpecialBlock()
@@ -89,7 +89,7 @@ public class Block: MonoBehaviour
 
     private void UpdateMaterialBlock()
     {
-        sprite.color = IsSelected ? SingletonPrefab<GameConstructor>.Instance.colorMaterialSelectedBlock : SingletonPrefab<GameConstructor>.Instance.colorMaterialBlock;
+        sprite.color = IsSelected ? GameConstructor.Instance.colorMaterialSelectedBlock : GameConstructor.Instance.colorMaterialBlock;
     }
 
     public void UpdateCanSelectedStatus()
@@ -104,10 +104,10 @@ public class Block: MonoBehaviour
         switch (typeBlock)
         {
             case TypeBlock.Tourch:
-                SingletonPrefab<SoundManager>.Instance.PlayTourchFireSound();
+                SoundManager.Instance.PlayTourchFireSound();
                 break;
             case TypeBlock.DiffuseKit:
-                SingletonPrefab<SoundManager>.Instance.PlayDiffuseKitUseSound();
+                SoundManager.Instance.PlayDiffuseKitUseSound();
                 break;
         }
     }

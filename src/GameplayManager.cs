@@ -766,7 +766,7 @@ public class GameplayManager : Singleton<GameplayManager>
                     if (allBombs[i].OnBoard)
                     {
                         allBombs[i].DestroyBlock();
-                        blocks2DestroyPosition.Add(GameplayManager.Instance.Grid2WorldCoord(allBombs[i].blockPoint.point));
+                        blocks2DestroyPosition.Add(Grid2WorldCoord(allBombs[i].blockPoint.point));
                     }
                 }
 
@@ -825,7 +825,7 @@ public class GameplayManager : Singleton<GameplayManager>
         }
 
         VectorLine newLine = new VectorLine("Connected line", pathLine, lineTexture, 15f, LineType.Continuous, Joins.Weld);
-        newLine.color = SingletonPrefab<GameConstructor>.Instance.colorMaterialSelectedBlock;
+        newLine.color = GameConstructor.Instance.colorMaterialSelectedBlock;
         newLine.drawStart = 0;
         // This walks dotLine by path index, so dotLine needs at least as many entries as the
         // longest path, which has five points.
@@ -898,7 +898,7 @@ public class GameplayManager : Singleton<GameplayManager>
         }
 
         VectorLine newLine = new VectorLine("Connected line", pathLine, lineTexture, 15f, LineType.Continuous, Joins.Weld);
-        newLine.color = SingletonPrefab<GameConstructor>.Instance.colorMaterialSelectedBlock;
+        newLine.color = GameConstructor.Instance.colorMaterialSelectedBlock;
         newLine.drawStart = 0;
 
         for (int i = 0; i < pathLine.Count; i++)
@@ -957,7 +957,7 @@ public class GameplayManager : Singleton<GameplayManager>
         }
 
         VectorLine newLine = new VectorLine("Connected line", pathLine, lineTexture, 15f, LineType.Continuous, Joins.Weld);
-        newLine.color = SingletonPrefab<GameConstructor>.Instance.colorMaterialSelectedBlock;
+        newLine.color = GameConstructor.Instance.colorMaterialSelectedBlock;
         newLine.drawStart = 0;
 
         for (int i = 0; i < pathLine.Count; i++)
