@@ -125,10 +125,8 @@ public class GameplayManager : Singleton<GameplayManager>
         Vector2 bottomRight = Camera.main.ViewportToWorldPoint(new Vector3(1, 0));
         startPostion = new Vector2(topLeft.x + offsetTopLeft.x, topLeft.y - offsetTopLeft.y);
         endPosition = new Vector2(bottomRight.x - offsetBottomRight.x, bottomRight.y + offsetBottomRight.y);
-        float w = Vector2.Distance(new Vector2(startPostion.x, startPostion.y),
-            new Vector2(endPosition.x, startPostion.y));
-        float h = Vector2.Distance(new Vector2(startPostion.x, startPostion.y),
-            new Vector2(startPostion.x, endPosition.y));
+        float w = Vector2.Distance(startPostion, new Vector2(endPosition.x, startPostion.y));
+        float h = Vector2.Distance(startPostion, new Vector2(startPostion.x, endPosition.y));
         cellsSize = new Vector2(w / sizeGrid.x, h / sizeGrid.y);
     }
 
@@ -492,7 +490,7 @@ public class GameplayManager : Singleton<GameplayManager>
 
         GameObject lineO = GameObject.Find("Connected line");
         if (lineO != null)
-            lineO.gameObject.SetActive(false);
+            lineO.SetActive(false);
     }
 
     /// <summary>
@@ -558,7 +556,7 @@ public class GameplayManager : Singleton<GameplayManager>
         }
 
         if (spendTime)
-            timerStars.AddTime(-1 * claimtTimePerShuffle);
+            timerStars.AddTime(-claimtTimePerShuffle);
     }
 
     int GetActiveBomb()
@@ -727,7 +725,7 @@ public class GameplayManager : Singleton<GameplayManager>
 
             // With the defaults this gives 60 / 6 = 10 s between ticks, so bombs go off about a
             // minute after the level starts unless all are defused.
-            float repeatTime = timerDuration / (float) timerLife;
+            float repeatTime = timerDuration / timerLife;
 
             StartCoroutine(TimerBombs(repeatTime));
 
@@ -974,7 +972,7 @@ public class GameplayManager : Singleton<GameplayManager>
             b.DestroyBlock();
         }
 
-        timerStars.AddTime(1f * addingTimePerDeleteBlocks);
+        timerStars.AddTime(addingTimePerDeleteBlocks);
         SoundManager.Instance.PlayRemovedBlock();
 
         blocks2delete.Clear();
@@ -1016,7 +1014,7 @@ public class GameplayManager : Singleton<GameplayManager>
     /// </summary>
     void InstantiateBlock(GameObject prefabBlock, BlockPoint blockPoint, bool canShuffle, bool isFreeze = false)
     {
-        var go = Instantiate(prefabBlock, Vector3.zero, Quaternion.identity) as GameObject;
+        var go = Instantiate(prefabBlock, Vector3.zero, Quaternion.identity);
         go.transform.SetParent(blockPoint.transform, false);
         Block sb = go.GetComponent<Block>();
         sb.blockPoint = blockPoint;
@@ -1049,7 +1047,7 @@ public class GameplayManager : Singleton<GameplayManager>
 
         for (int i = 0; i < Levels.Instance.levels.Count; i++)
         {
-            GameObject go = Instantiate(levelItemPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(levelItemPrefab, Vector3.zero, Quaternion.identity);
             go.transform.SetParent(selectLevelContainer, false);
             go.GetComponent<LevelItemPrefab>().UpdateInfo(i);
         }
@@ -1169,7 +1167,6 @@ public class GameplayManager : Singleton<GameplayManager>
     bool CanConnect(BlockPoint block1, BlockPoint block2)
     {
         path = new List<Vector3>();
-        path.Clear();
 
         path.Add(block1.transform.localPosition);
 
@@ -1407,10 +1404,8 @@ public class GameplayManager : Singleton<GameplayManager>
         Vector2 bottomRight = Camera.main.ViewportToWorldPoint(new Vector3(1, 0));
         startPostion = new Vector2(topLeft.x + offsetTopLeft.x, topLeft.y - offsetTopLeft.y);
         endPosition = new Vector2(bottomRight.x - offsetBottomRight.x, bottomRight.y + offsetBottomRight.y);
-        float w = Vector2.Distance(new Vector2(startPostion.x, startPostion.y),
-            new Vector2(endPosition.x, startPostion.y));
-        float h = Vector2.Distance(new Vector2(startPostion.x, startPostion.y),
-            new Vector2(startPostion.x, endPosition.y));
+        float w = Vector2.Distance(startPostion, new Vector2(endPosition.x, startPostion.y));
+        float h = Vector2.Distance(startPostion, new Vector2(startPostion.x, endPosition.y));
         cellsSize = new Vector2(w / sizeGrid.x, h / sizeGrid.y);
 
         Gizmos.color = color;

@@ -57,12 +57,12 @@ public class LevelItemPrefab : MonoBehaviour {
             // Lights the first countStar stars; e.g. 2 stored lights indices 0 and 1.
             if (i + 1 <= countStar)
             {
-                stars[i].GetComponent<Image>().color = colorStarActive;
+                stars[i].color = colorStarActive;
             }
 
             else
             {
-                stars[i].GetComponent<Image>().color = colorStarNotActive;
+                stars[i].color = colorStarNotActive;
             }
         }
 

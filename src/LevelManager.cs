@@ -23,9 +23,7 @@ public class LevelManager : Singleton<LevelManager>
     {
         // No default is given here, unlike OnLevelStart which passes 0.
         int level = PlayerPrefsX.GetInt("selectedLevel");
-        int resultUniqPair = Mathf.Clamp(Levels.Instance.levels[level].countUniqBlockPair, 0, 30);
-
-        return resultUniqPair;
+        return Mathf.Clamp(Levels.Instance.levels[level].countUniqBlockPair, 0, 30);
     }
 
     public void UnlockLevel(int numberSelectedLevel)

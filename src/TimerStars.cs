@@ -34,8 +34,8 @@ public class TimerStars : MonoBehaviour {
             star3.color = colorStarActive;
 
             star1.transform.localPosition = GetPositionByPercentage(percentByStar[0]);
-            star2.transform.localPosition = GetPositionByPercentage(percentByStar[1]) + Vector3.left*0  ;
-            star3.transform.localPosition = GetPositionByPercentage(percentByStar[2]) + Vector3.left*0 ;
+            star2.transform.localPosition = GetPositionByPercentage(percentByStar[1]);
+            star3.transform.localPosition = GetPositionByPercentage(percentByStar[2]);
              
         }
         else
@@ -64,7 +64,7 @@ public class TimerStars : MonoBehaviour {
         percentTime = Mathf.Clamp(percentTime, 0, 100);
         // Values under 0.1 are put at the start of the track; others at their share of
         // widthTimerObj.
-        return percentTime < 0.1f ? new Vector3(0,0,0) : new Vector3(widthTimerObj / 100 * percentTime, 0, 0);
+        return percentTime < 0.1f ? Vector3.zero : new Vector3(widthTimerObj / 100 * percentTime, 0, 0);
     }
 
     /// <summary>
