@@ -380,10 +380,10 @@ public class GameplayManager : Singleton<GameplayManager>
             gameState = GameState.Finish;
             Time.timeScale = 0f;
 
-            // cs is the best star count saved before this run. It is overwritten further down only
-            // when the new result is higher.
-            int cl = PlayerPrefsX.GetInt("selectedLevel", 0);
-            int cs = LevelManager.Instance.GetCountStars(cl);
+            // savedStars is the best star count saved before this run. It is overwritten further
+            // down only when the new result is higher.
+            int selectedLevel = PlayerPrefsX.GetInt("selectedLevel", 0);
+            int savedStars = LevelManager.Instance.GetCountStars(selectedLevel);
 
             int countStars = timerStars.GetCountStar();
             
@@ -391,10 +391,10 @@ public class GameplayManager : Singleton<GameplayManager>
 
             // The completion screen shows only the first time the last level is finished. Later
             // wins on that level use the normal finish dialog.
-            if (cl + 1 == Levels.Instance.levels.Count && PlayerPrefsX.GetBool("isFinishGameLater", false) == false)
+            if (selectedLevel + 1 == Levels.Instance.levels.Count && PlayerPrefsX.GetBool("isFinishGameLater", false) == false)
             {
                 PlayerPrefsX.SetBool("isFinishGameLater", true);
-                LevelManager.Instance.UnlockLevel(cl);
+                LevelManager.Instance.UnlockLevel(selectedLevel);
                 completeGamePanel.SetActive(true);
 
                 AppMetrica.Instance.ReportEvent("gameComplete");
@@ -419,8 +419,8 @@ public class GameplayManager : Singleton<GameplayManager>
             }
 
             //level complete
-            if (countStars > cs)
-                LevelManager.Instance.SetCountStars(cl, countStars);
+            if (countStars > savedStars)
+                LevelManager.Instance.SetCountStars(selectedLevel, countStars);
 
             howToPlayPanel.SetActive(false);
             pauseDialogPanel.SetActive(false);
@@ -488,9 +488,9 @@ public class GameplayManager : Singleton<GameplayManager>
             dotLine[i].SetActive(false);
         }
 
-        GameObject lineO = GameObject.Find("Connected line");
-        if (lineO != null)
-            lineO.SetActive(false);
+        GameObject connectedLine = GameObject.Find("Connected line");
+        if (connectedLine != null)
+            connectedLine.SetActive(false);
     }
 
     /// <summary>
@@ -600,7 +600,7 @@ public class GameplayManager : Singleton<GameplayManager>
         List<GameObject> tempBlocks = blockSimple.ToList();
 
         var blockUsed = new GameObject[uniqPair];
-        var indexUsedIndex = 0;
+        var countBlockUsed = 0;
 
         List<BlockPoint> pairs = new List<BlockPoint>();
 
@@ -683,9 +683,9 @@ public class GameplayManager : Singleton<GameplayManager>
         // The cells come in scan order, so the free ShuffleBlocks call below scatters the pairs.
         for (int i = 0; i < pairs.Count; i += 2)
         {
-            int randomID = Random.Range(0, indexUsedIndex < uniqPair ? tempBlocks.Count : blockUsed.Length);
+            int randomID = Random.Range(0, countBlockUsed < uniqPair ? tempBlocks.Count : blockUsed.Length);
 
-            GameObject blockObject = indexUsedIndex < uniqPair ? tempBlocks[randomID] : blockUsed[randomID];
+            GameObject blockObject = countBlockUsed < uniqPair ? tempBlocks[randomID] : blockUsed[randomID];
 
             var firstPoint = pairs[i].point;
             // The freeze flag is read from the level definition per cell, not per pair, so only
@@ -697,11 +697,11 @@ public class GameplayManager : Singleton<GameplayManager>
             var secondBlockType = levelDef[secondPoint.x * sizeY + secondPoint.y][0];
             InstantiateBlock(blockObject, pairs[i + 1], true, secondBlockType == Symbols.symbols[5]);
 
-            if (indexUsedIndex < uniqPair)
+            if (countBlockUsed < uniqPair)
             {
                 tempBlocks.RemoveAt(randomID);
-                blockUsed[indexUsedIndex] = blockObject;
-                indexUsedIndex++;
+                blockUsed[countBlockUsed] = blockObject;
+                countBlockUsed++;
             }
         }
 
@@ -1170,7 +1170,7 @@ public class GameplayManager : Singleton<GameplayManager>
 
         path.Add(block1.transform.localPosition);
 
-        Vector3 temp_point = Vector3.zero;
+        Vector3 cornerPoint = Vector3.zero;
 
         if (CanConnectOneLine(block1.point, block2.point))
         {
@@ -1178,9 +1178,9 @@ public class GameplayManager : Singleton<GameplayManager>
             return true;
         }
 
-        if (CanConnectTwoLine(block1.point, block2.point, out temp_point))
+        if (CanConnectTwoLine(block1.point, block2.point, out cornerPoint))
         {
-            path.Add(temp_point);
+            path.Add(cornerPoint);
             path.Add(block2.transform.position);
             return true;
         }
@@ -1202,17 +1202,17 @@ public class GameplayManager : Singleton<GameplayManager>
 
             if (isTop)
             {
-                int TopY = block1.point.y + index;
+                int topY = block1.point.y + index;
                 // The limit is the last border row, which sits at grid y = sizeY in level
                 // coordinates.
-                if (TopY >= gridExtended.GetLength(0) - 1 || (TopY < gridExtended.GetLength(0) && HasBlockOnGrid(TopY, block1.point.x)))
+                if (topY >= gridExtended.GetLength(0) - 1 || (topY < gridExtended.GetLength(0) && HasBlockOnGrid(topY, block1.point.x)))
                 {
                     isTop = false;
                 }
-                else if (CanConnectTwoLine(new Point(block1.point.x, TopY), block2.point, out temp_point))
+                else if (CanConnectTwoLine(new Point(block1.point.x, topY), block2.point, out cornerPoint))
                 {
-                    path.Add(Grid2WorldCoord(new Point(block1.point.x, TopY)));
-                    path.Add(temp_point);
+                    path.Add(Grid2WorldCoord(new Point(block1.point.x, topY)));
+                    path.Add(cornerPoint);
                     path.Add(block2.transform.localPosition);
                     return true;
                 }
@@ -1226,10 +1226,10 @@ public class GameplayManager : Singleton<GameplayManager>
                 {
                     isBottom = false;
                 }
-                else if (CanConnectTwoLine(new Point(block1.point.x, bottomY), block2.point, out temp_point))
+                else if (CanConnectTwoLine(new Point(block1.point.x, bottomY), block2.point, out cornerPoint))
                 {
                     path.Add(Grid2WorldCoord(new Point(block1.point.x, bottomY)));
-                    path.Add(temp_point);
+                    path.Add(cornerPoint);
                     path.Add(block2.transform.localPosition);
                     return true;
                 }
@@ -1242,10 +1242,10 @@ public class GameplayManager : Singleton<GameplayManager>
                 {
                     isLeft = false;
                 }
-                else if (CanConnectTwoLine(new Point(leftX, block1.point.y), block2.point, out temp_point))
+                else if (CanConnectTwoLine(new Point(leftX, block1.point.y), block2.point, out cornerPoint))
                 {
                     path.Add(Grid2WorldCoord(new Point(leftX, block1.point.y)));
-                    path.Add(temp_point);
+                    path.Add(cornerPoint);
                     path.Add(block2.transform.localPosition);
                     return true;
                 }
@@ -1258,10 +1258,10 @@ public class GameplayManager : Singleton<GameplayManager>
                 {
                     isRight = false;
                 }
-                else if (CanConnectTwoLine(new Point(rightX, block1.point.y), block2.point, out temp_point))
+                else if (CanConnectTwoLine(new Point(rightX, block1.point.y), block2.point, out cornerPoint))
                 {
                     path.Add(Grid2WorldCoord(new Point(rightX, block1.point.y)));
-                    path.Add(temp_point);
+                    path.Add(cornerPoint);
                     path.Add(block2.transform.localPosition);
                     return true;
                 }

@@ -73,25 +73,25 @@ public class TimerStars : MonoBehaviour {
     /// </summary>
     public void AddTime(float addingTime)
     {
-        int maxProcent = -1;
+        int maxLitStar = -1;
         if(slider.value > percentByStar[2])
         {
             star3.color = colorStarActive;
-            maxProcent = 2;
+            maxLitStar = 2;
         } 
         if(slider.value > percentByStar[1])
         {
             star2.color = colorStarActive;
-            maxProcent = Mathf.Max(maxProcent, 1);
+            maxLitStar = Mathf.Max(maxLitStar, 1);
         }
         if(slider.value > percentByStar[0])
         {
             star1.color = colorStarActive;
-            maxProcent = Mathf.Max(maxProcent, 0); 
+            maxLitStar = Mathf.Max(maxLitStar, 0); 
         }
-        // E.g. slider 60 with thresholds 25/50/80: maxProcent is 1, so the cap is 80; with all
+        // E.g. slider 60 with thresholds 25/50/80: maxLitStar is 1, so the cap is 80; with all
         // stars lit the cap is 100.
-        slider.value = Mathf.Clamp(slider.value + addingTime, slider.minValue, maxProcent + 1 >= percentByStar.Length ? 100:percentByStar[maxProcent+1]);
+        slider.value = Mathf.Clamp(slider.value + addingTime, slider.minValue, maxLitStar + 1 >= percentByStar.Length ? 100:percentByStar[maxLitStar+1]);
     }
 
     /// <summary>
